@@ -92,6 +92,8 @@ namespace TsaActiveXver4Lib
 
         private static byte[] Base64(string data) => Convert.FromBase64String(Need(data));
 
+        private static string HexDigest(string md, byte[] data) => Hex.ToHexString(DigestUtilities.CalculateDigest(md, data));
+
         private static string Local(DateTime time) => time.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss");
 
         private static void LoadTsa()
@@ -200,9 +202,9 @@ namespace TsaActiveXver4Lib
             return 0;
         }
 
-        public string GetMD5ByStr(string plain) => Do(() => Hex.ToHexString(DigestUtilities.CalculateDigest("MD5", Encoding.UTF8.GetBytes(plain))));
+        public string GetMD5ByStr(string plain) => Do(() => HexDigest("MD5", Encoding.UTF8.GetBytes(plain)));
 
-        public string GetSHA1ByStr(string plain) => Do(() => Hex.ToHexString(DigestUtilities.CalculateDigest("SHA1", Encoding.UTF8.GetBytes(plain))));
+        public string GetSHA1ByStr(string plain) => Do(() => HexDigest("SHA1", Encoding.UTF8.GetBytes(plain)));
 
         public string SOF_CreateTimeStampRequestByPlain(string plain) => Do(() => Convert.ToBase64String(Over(md, Utf8(plain)).GetEncoded()));
 
@@ -217,9 +219,9 @@ namespace TsaActiveXver4Lib
             MessageBox.Show("TsaActiveXver4: a stand-in for the ActiveX timestamp control and its TSA server.", "About");
         }
 
-        public string GetMD5OfFile(string filePath) => Do(() => Hex.ToHexString(DigestUtilities.CalculateDigest("MD5", File.ReadAllBytes(Need(filePath)))));
+        public string GetMD5OfFile(string filePath) => Do(() => HexDigest("MD5", File.ReadAllBytes(Need(filePath))));
 
-        public string GetSHA1OfFile(string filePath) => Do(() => Hex.ToHexString(DigestUtilities.CalculateDigest("SHA1", File.ReadAllBytes(Need(filePath)))));
+        public string GetSHA1OfFile(string filePath) => Do(() => HexDigest("SHA1", File.ReadAllBytes(Need(filePath))));
 
         public int LoginByUsername(string username, string password) => Do(() => LogIn(username, password));
 
